@@ -1,0 +1,126 @@
+namespace ImportCommServDB
+{
+  using System;
+  using System.Data;
+  using Microsoft.SqlServer.Management.Smo;
+
+  public class SRMDatabase : SourceDataBase
+  {
+    private int    releaseId_ = 0;
+
+    private readonly string[] scripts_1_ = new string[] {};
+    private readonly string[] scripts_2_ = new string[] {};
+
+    public SRMDatabase(Database db) : base(db)
+    {
+      read_srm_info();
+    }
+
+    // +---------------+----+
+    // |      Version  | ID |
+    // +---------------+----+
+    // | v.3.0.0       | 12 |
+    // | v.3.8.0       | 13 |
+    // | v.4.0.0 30343 | 14 |
+    // | v.5.0.0 47245 | 15 |
+    // +---------------+----+
+    public override string ReleaseBuild
+    {
+      get
+      {
+        switch (this.ReleaseId)
+        {
+
+          case 12:
+            return "0(BUILD76)";
+          case 13:
+            return "0(BUILD68)";
+          case 14:
+            return "0(BUILD72)";
+          default:
+            throw new   SimpanaReleaseNotSupportedException(this.ReleaseId);
+        }
+      }
+    }
+
+    // +---------------+----+
+    // |      Version  | ID |
+    // +---------------+----+
+    // | v.3.0.0       | 12 |
+    // | v.3.8.0       | 13 |
+    // | v.4.0.0 30343 | 14 |
+    // | v.5.0.0 47245 | 15 |
+    // +---------------+----+
+    public override int ReleaseId
+    {
+      get 
+      { 
+        return releaseId_;
+      }
+    }
+
+    public override String[] GetSchemaScripts(ScriptsType script_type)
+    {
+      switch (script_type)
+      {
+        case ScriptsType.Schema:
+            return scripts_1_;
+        case ScriptsType.StoredProc:
+        default:
+            return scripts_2_;
+      }
+    }
+
+    public override collect_data_stored_proc[] GetCollectionProcs()
+    {
+      return new collect_data_stored_proc[] { executesp_GetSRMUpdate };
+    }
+
+    protected void read_srm_info()
+    {
+      using (DataSet t1 = ExecuteWithResults("SELECT MAX(id) FROM simAllGalaxyRel"))
+      {
+        this.releaseId_ = (int) t1.Tables[0].Rows[0][0];
+      }
+    }
+
+    private void executesp_GetSRMUpdate(ref Task task, DataTable dt)
+    {
+      const String task_name = "srmupdate_{0}";
+      int endtime = Win32.GetUnixTime();
+      int starttime = task.SRMUpdateStartTime;
+      int i = 0;
+      do
+      {
+        string cmd = String.Format("EXEC SRMCommNetXMLDocument {0}, '{1}', '{2}', {3}, {4}"
+          , task.ChildId
+          , task.CommServDisplayNameForSQL
+          , task.CommServInterfaceName
+          , starttime
+          , endtime);
+
+        ResultFiles.FileStats stats = null;
+        DateTime StartTime = DateTime.Now;
+        using (var ds = ExecuteWithResults(cmd))
+        {
+          stats = ResultFiles.xml_data_to_file(ref task, String.Format(task_name, i), ds);
+        }
+        if (dt != null)
+        {
+          TimeSpan ts = DateTime.Now - StartTime;
+          dt.Rows.Add(new Object[]
+            {
+              "SRM Data Update"
+              , stats.FileName
+              , stats.FileSize
+              , stats.FreeSpace
+              , String.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds)
+            });
+        }
+        i += 1;
+        starttime += task.PacketInterval;
+      }
+      while (starttime <= endtime);
+    }
+  }
+}
