@@ -1191,7 +1191,7 @@ EXEC ch_EventUpdate @xml_data", sql_escape(filename) );
                     {
                         bool    result_okay = e.Error.Message.IndexOf("BACKUP DATABASE successfully processed", StringComparison.CurrentCultureIgnoreCase) >= 0;
                         string  status      = result_okay == true ? const_str_SUCCESS : const_str_FAILURE;
-                        ProcessLogEntry.EntrySeverity severity = result_okay == true ? ProcessLogEntry.EntrySeverity.info : ProcessLogEntry.EntrySeverity.err;
+                        ProcessLogEntry.EntrySeverity severity = result_okay == true ? ProcessLogEntry.EntrySeverity.info : ProcessLogEntry.EntrySeverity.error;
 
                         ProgressEventData(ProgressEventAction.severity | 
                                           ProgressEventAction.status, 
@@ -1215,6 +1215,28 @@ EXEC ch_EventUpdate @xml_data", sql_escape(filename) );
             internal void
             ExecuteRestore()
             {
+                // Restore the newest backup set of the file, the one ExecuteBackup appended last
+                Restore restoreDatabase = new Restore();
+                restoreDatabase.Database                  = "QNet";
+                restoreDatabase.Devices.AddDevice(DumpFileName, DeviceType.File);
+                restoreDatabase.FileNumber                = restoreDatabase.ReadBackupHeader(Program.SQLServerConnection.Server).Rows.Count;
+                restoreDatabase.PercentCompleteNotification = 1;
+                restoreDatabase.PercentComplete +=
+                    delegate(object sender, PercentCompleteEventArgs e)
+                    {
+                        ProgressEventData( ProgressEventAction.status, ProcessLogEntry.EntrySeverity.info, string.Empty,
+                            string.Format("Processing : {0}% complete", e.Percent), null);
+                    };
+
+                ProgressEventData( ProgressEventAction.newevent | ProgressEventAction.severity |
+                                      ProgressEventAction.message | ProgressEventAction.status,
+                    ProcessLogEntry.EntrySeverity.info, string.Format("Restore CommNet database from backup {0}", DumpFileName),
+                    "Processing : 0% complete", null);
+
+                restoreDatabase.SqlRestore(Program.SQLServerConnection.Server);
+
+                ProgressEventData( ProgressEventAction.status, ProcessLogEntry.EntrySeverity.info, string.Empty, const_str_SUCCESS, null);
+                RestoreRequested = false;
             } // ExecuteRestore
 
             // Public members

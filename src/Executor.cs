@@ -9,7 +9,6 @@ using System.Xml.Schema;
 using Microsoft.SqlServer.Management.Smo;
 using DatabaseAction;
 using DatabaseHelper;
-using ExtensionMethods;
 
 namespace ImportCommServDB
 {
