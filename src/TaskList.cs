@@ -16,6 +16,11 @@ namespace ImportCommServDB
         [XmlRoot("ImportTasks")]
         public class TaskFile
         {
+            public TaskFile()
+            {
+                Tasks = new List<Task>();
+            }
+
             [XmlAttribute]
             public string Server { get; set; }
             [XmlAttribute]

@@ -206,7 +206,7 @@ namespace ImportCommServDB
                     item.SubItems.Add(bs.BackupDescription);
                     item.SubItems.Add(bs.BackupTypeDescription);
                     item.SubItems.Add(bs.BackupDateTime.ToString());
-                    item.SubItems.Add(string.Format("{0:.2} MB", bs.BackupSize / 1048576.0));
+                    item.SubItems.Add(string.Format("{0:F2} MB", bs.BackupSize / 1048576.0));
                     item.SubItems.Add(bs.ServerName);
                     item.SubItems.Add(bs.UserName);
                     item.SubItems.Add(bs.DatabaseName);

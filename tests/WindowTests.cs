@@ -33,6 +33,7 @@ namespace ImportCommServDB.Tests
                 Task task = env.NewTask("", "");
                 string commnet = null;
                 int commcells = 0;
+                string size = null;
                 TestEnvironment.ShowWindow(delegate(WizzardForm window)
                 {
                     window.Controls.Find("txtServer", true)[0].Text = "COMMNET";
@@ -42,7 +43,9 @@ namespace ImportCommServDB.Tests
                     Program.Tasks.Add(task);
                     TestEnvironment.WhenFormOpen(f => f is wndChooseBackupSet, delegate(Form dialog)
                     {
-                        ((ListView)dialog.Controls.Find("lvBackupsets", true)[0]).Items[1].Selected = true;
+                        ListView sets = (ListView)dialog.Controls.Find("lvBackupsets", true)[0];
+                        size = sets.Items[1].SubItems[4].Text;
+                        sets.Items[1].Selected = true;
                         dialog.DialogResult = DialogResult.OK;
                     });
                     task.CommServDBDump = dump;
@@ -52,6 +55,7 @@ namespace ImportCommServDB.Tests
 
                 Assert.Equal("QNet Id : 1     Interface : commnet.example.com     Version : 9.0.0(BUILD84)", commnet);
                 Assert.Equal(1, commcells);
+                Assert.Equal("0.01 MB", size);
                 Assert.Equal(2, task.CommServBackupset);
                 Assert.Equal("CommServ90.bak", task.CommServBackupsetName);
                 Assert.Equal("Head office", task.CommServDisplayName);
@@ -119,6 +123,27 @@ namespace ImportCommServDB.Tests
                 Assert.Equal(Task.TaskStatus.error, Program.Tasks[0].Status);
                 Assert.Contains("Head office", File.ReadAllText(env.QNetFile));
                 Assert.Contains(Program.Log, e => e.Message.StartsWith("Create CommNet database backup") && e.Status == "Success");
+            }
+        }
+
+        [Fact]
+        public void StopCancelsTheRun()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                Program.CommandLineOptions.CommandLineArgs = new[] { "exe", "-r", env.Stage, "stubs/sample/tasks.xml" };
+                TestEnvironment.ShowWindow(delegate(WizzardForm window)
+                {
+                    ToolStrip toolbar = (ToolStrip)window.Controls.Find("toolStrip", true)[0];
+                    TestEnvironment.WhenFormOpen(f => toolbar.Items["tsbRunAll"].Enabled && Program.Log.Any(e => e.Status == "Canceled"), f => window.Close());
+                    TestEnvironment.Click(window, "tsbRunAll");
+                    TestEnvironment.Click(window, "tsbStop");
+                });
+
+                Assert.Contains(Program.Log, e => e.Message == "Processing Task 'Branch office R8.0 with SRM'" && e.Status == "Canceled" && e.Bold);
+                Assert.DoesNotContain(Program.Log, e => e.Message == "Processing Task 'Branch office R9.0'");
+                Assert.Empty(Directory.GetFileSystemEntries(env.Stage));
+                Assert.DoesNotContain("rg_PerformCommCellRegistration", env.Journal);
             }
         }
     }
