@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Data;
 using Microsoft.SqlServer.Management.Smo;
 
-
 namespace ImportCommServDB
 {
 	public class CommServDatabase90 : CommServDatabase
