@@ -49,6 +49,7 @@ namespace ImportCommServDB
                 started = true;
                 foreach (Task task in Program.Tasks)
                 {
+                    if (!CanStart(task)) continue;
                     task.ProgressEventData = Program.Log.ProgressEventHandler;
                     new Executor(task, null).DoImport();
                     if (task.Status == Task.TaskStatus.error && task.OnErrorStop) break;
@@ -191,6 +192,23 @@ namespace ImportCommServDB
                 if (task.Status == Task.TaskStatus.waiting) tasks.Add(task);
             }
             return tasks;
+        }
+
+        /// <summary>
+        /// A task that lacks its dump file, staging path or description is not started: it gets an error in the log
+        /// </summary>
+        private static bool CanStart(Task task)
+        {
+            if (task.HasEnoughInfo) return true;
+            List<string> missing = new List<string>();
+            if (task.CommServDBDump.Length == 0) missing.Add("a CommServ database dump");
+            if (task.StagingPath.Length == 0) missing.Add("a staging path");
+            if (task.CommServDescription.Length == 0) missing.Add("a description");
+            string name = task.CommServDescription.Length > 0 ? "'" + task.CommServDescription + "'" : "number " + (Program.Tasks.IndexOf(task) + 1);
+            Program.Log.ProgressEventHandler(ProgressEventAction.newevent | ProgressEventAction.severity | ProgressEventAction.message |
+                                             ProgressEventAction.status | ProgressEventAction.bold, ProcessLogEntry.EntrySeverity.error,
+                                             string.Format("Task {0} is not started, it needs {1}", name, string.Join(", ", missing)), "Not started");
+            return false;
         }
 
         private void LoadTaskFile(string file_name)
@@ -344,6 +362,7 @@ namespace ImportCommServDB
                 MessageBox.Show(this, "Connect to the CommNet SQL server first.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
+            tasks = tasks.FindAll(CanStart);
             int steps = 0;
             foreach (Task task in tasks)
             {

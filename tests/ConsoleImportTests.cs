@@ -64,6 +64,25 @@ namespace ImportCommServDB.Tests
             }
         }
 
+        [Fact]
+        public void TaskWithoutDumpIsNotStartedWhileTheOthersRun()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                string tasks = Path.Combine(env.Root, "tasks.xml");
+                TaskList list = new TaskList { ServerName = "COMMNET" };
+                list.Add(env.NewTask("", ""));
+                list.Add(env.NewTask(TestEnvironment.Sample("CommServ80.bak"), ""));
+                list.Save(tasks);
+                string output;
+
+                Assert.Equal(1, TestEnvironment.RunProgram(string.Format("-console \"{0}\"", tasks), out output));
+                Assert.Contains("Task 'Test task' is not started, it needs a CommServ database dump", output);
+                Assert.Contains("Processing Task 'Test task' : Finished", output);
+                Assert.Contains("Exit code : 1", output);
+            }
+        }
+
         [Theory]
         [InlineData("NOSUCH", "Connection to NOSUCH\\ is not estableshed.")]
         [InlineData("EMPTY", "Database QNet not found on EMPTY\\")]
