@@ -40,12 +40,16 @@ namespace ImportCommServDB
         public string InstanceName { get; set; }
         public string FileName { get; private set; }
 
+        // made once: a serializer built with overrides is not cached by the framework
+        private static XmlSerializer serializer_;
+
         private static XmlSerializer Serializer()
         {
+            if (serializer_ != null) return serializer_;
             // A task's status belongs to the run, not to the file
             XmlAttributeOverrides overrides = new XmlAttributeOverrides();
             overrides.Add(typeof(Task), "Status", new XmlAttributes { XmlIgnore = true });
-            return new XmlSerializer(typeof(TaskFile), overrides);
+            return serializer_ = new XmlSerializer(typeof(TaskFile), overrides);
         }
 
         public void Load(string file_name)
