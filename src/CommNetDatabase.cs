@@ -620,7 +620,7 @@ EXEC ch_HistoryMMStateUpdate @xml_data", sql_escape(filename) );
                 cmd      = string.Format( 
 @"DECLARE @xml_data NVARCHAR(MAX)
 SET @xml_data = (SELECT * FROM OPENROWSET ( BULK '{0}', SINGLE_CLOB ) AS xml_data)
-EXEC ch_HistoryMMUpdate @xml_data", sql_escape(filename) );
+EXEC ch_HistoryMMDrvUpdate @xml_data", sql_escape(filename) );
                 dt.Rows.Add( "MM", filename, cmd );
 
                 task.ProgressEventData(ProgressEventAction.status, ProcessLogEntry.EntrySeverity.info, string.Empty, 

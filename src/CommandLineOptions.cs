@@ -28,7 +28,7 @@ namespace ImportCommServDB
                         ShowHelp = true;
                         ConsoleMode = true;
                     }
-                    if (string.Compare(args_[i].Trim(), "-v", true) == 0 || string.Compare(args_[i].Trim(), "--version", true) == 0)
+                    else if (string.Compare(args_[i].Trim(), "-v", true) == 0 || string.Compare(args_[i].Trim(), "--version", true) == 0)
                     {
                         ShowVersion = true;
                         ConsoleMode = true;
@@ -131,7 +131,7 @@ namespace ImportCommServDB
                         {
                             ShowHelp = true;
                         }
-                        if (string.Compare(args[i].Trim(), "-v", true) == 0 || string.Compare(args[i].Trim(), "--version", true) == 0)
+                        else if (string.Compare(args[i].Trim(), "-v", true) == 0 || string.Compare(args[i].Trim(), "--version", true) == 0)
                         {
                             ShowVersion = true;
                         }
@@ -151,16 +151,14 @@ namespace ImportCommServDB
                         {
                             if (i + 1 < args.Length)
                             {
-                                RestorePath = args[i + 1].Trim();
-                                ++i;
+                                RestorePath = QuotedValue(args, ref i);
                             }
                         }
                         else if (string.Compare(args[i].Trim(), "-log", true) == 0)
                         {
                             if (i + 1 < args.Length)
                             {
-                                LogFile = args[i + 1].Trim();
-                                ++i;
+                                LogFile = QuotedValue(args, ref i);
                             }
                         }
                         else if (string.Compare(args[i].Trim(), "-e", true) == 0)
@@ -202,6 +200,19 @@ namespace ImportCommServDB
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The value after args[i], with the parts after it up to its closing quote when it starts with a quote
+        /// </summary>
+        private static string QuotedValue(string[] args, ref int i)
+        {
+            string value = args[++i];
+            while (value.TrimStart(' ').StartsWith("\"") && !value.TrimEnd(' ').EndsWith("\"") && i + 1 < args.Length)
+            {
+                value = string.Format("{0} {1}", value, args[++i]);
+            }
+            return value.Trim().Trim('"');
         }
 
         public CommandLineOptions()

@@ -32,7 +32,20 @@ namespace ImportCommServDB
         /// <summary>
         /// Runs cmd through sp_executesql with the values as its parameters @p0, @p1, ...
         /// </summary>
+        public DataSet ExecuteWithResults(string cmd, params object[] values)
+        {
+            return ExecuteWithResults(ExecuteSql(cmd, values));
+        }
+
+        /// <summary>
+        /// Runs cmd through sp_executesql with the values as its parameters @p0, @p1, ...
+        /// </summary>
         public void ExecuteNonQuery(string cmd, params object[] values)
+        {
+            ExecuteNonQuery(ExecuteSql(cmd, values));
+        }
+
+        private static string ExecuteSql(string cmd, object[] values)
         {
             StringBuilder declarations = new StringBuilder();
             StringBuilder arguments = new StringBuilder();
@@ -42,7 +55,7 @@ namespace ImportCommServDB
                 declarations.AppendFormat("{0}@p{1} {2}", i == 0 ? "" : ", ", i, number ? "int" : "nvarchar(max)");
                 arguments.AppendFormat(number ? ", @p{0} = {1}" : ", @p{0} = N'{1}'", i, Convert.ToString(values[i]).Replace("'", "''"));
             }
-            ExecuteNonQuery(string.Format("EXEC sp_executesql N'{0}', N'{1}'{2}", cmd.Replace("'", "''"), declarations, arguments));
+            return string.Format("EXEC sp_executesql N'{0}', N'{1}'{2}", cmd.Replace("'", "''"), declarations, arguments);
         }
     }
 

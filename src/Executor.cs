@@ -314,13 +314,23 @@ namespace ImportCommServDB
             {
                 t.ProgressEventData(ProgressEventAction.severity | ProgressEventAction.status, ProcessLogEntry.EntrySeverity.warning,
                                     "Import canceled", "Canceled");
+                t.Status = Task.TaskStatus.waiting;
 
                 #region cleanup in case of exception
-                if (csDB != null)
-                    Program.SQLServerConnection.DropDatabase(ref csDB, t.StageInSubfolder);
+                try
+                {
+                    if (csDB != null)
+                        Program.SQLServerConnection.DropDatabase(ref csDB, t.StageInSubfolder);
 
-                if (srmDB != null)
-                    Program.SQLServerConnection.DropDatabase(ref srmDB, t.StageInSubfolder);
+                    if (srmDB != null)
+                        Program.SQLServerConnection.DropDatabase(ref srmDB, t.StageInSubfolder);
+                }
+                catch
+                {
+                    t.ProgressEventData(ProgressEventAction.newevent | ProgressEventAction.severity |
+                                        ProgressEventAction.message | ProgressEventAction.status, ProcessLogEntry.EntrySeverity.warning,
+                                        "Dropping temporary databases", "Failure");
+                }
                 #endregion
 
                 t.ProgressEventData(ProgressEventAction.newevent | ProgressEventAction.severity | ProgressEventAction.message |
@@ -358,11 +368,20 @@ namespace ImportCommServDB
 
                 if (t.OnErrorDropDB)
                 {
-                    if (csDB != null)
-                        Program.SQLServerConnection.DropDatabase(ref csDB, t.StageInSubfolder);
+                    try
+                    {
+                        if (csDB != null)
+                            Program.SQLServerConnection.DropDatabase(ref csDB, t.StageInSubfolder);
 
-                    if (srmDB != null)
-                        Program.SQLServerConnection.DropDatabase(ref srmDB, t.StageInSubfolder);
+                        if (srmDB != null)
+                            Program.SQLServerConnection.DropDatabase(ref srmDB, t.StageInSubfolder);
+                    }
+                    catch
+                    {
+                        t.ProgressEventData(ProgressEventAction.newevent | ProgressEventAction.severity |
+                                            ProgressEventAction.message | ProgressEventAction.status, ProcessLogEntry.EntrySeverity.warning,
+                                            "Dropping temporary databases", "Failure");
+                    }
                 }
 
                 if (t.OnErrorDeleteFiles)

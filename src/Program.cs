@@ -100,6 +100,7 @@ namespace ImportCommServDB
                     }
                     catch (Exception exc)
                     {
+                        rv = 1;
                         if (!Program.CommandLineOptions.Silent) Console.WriteLine("Error : {0}", exc.Message);
                     }
                     if (!Program.CommandLineOptions.Silent)

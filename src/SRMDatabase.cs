@@ -92,16 +92,11 @@ namespace ImportCommServDB
       int i = 0;
       do
       {
-        string cmd = String.Format("EXEC SRMCommNetXMLDocument {0}, '{1}', '{2}', {3}, {4}"
-          , task.ChildId
-          , task.CommServDisplayNameForSQL
-          , task.CommServInterfaceName
-          , starttime
-          , endtime);
+        string cmd = "EXEC SRMCommNetXMLDocument @p0, @p1, @p2, @p3, @p4";
 
         ResultFiles.FileStats stats = null;
         DateTime StartTime = DateTime.Now;
-        using (var ds = ExecuteWithResults(cmd))
+        using (var ds = ExecuteWithResults(cmd, task.ChildId, task.CommServDisplayName, task.CommServInterfaceName, starttime, endtime))
         {
           stats = ResultFiles.xml_data_to_file(ref task, String.Format(task_name, i), ds);
         }

@@ -54,7 +54,13 @@ namespace Microsoft.SqlServer.Management.Smo
                 }
                 else if (word.Equals("EXEC", StringComparison.OrdinalIgnoreCase) || word.Equals("EXECUTE", StringComparison.OrdinalIgnoreCase))
                 {
+                    if (statement.Count(c => c == '\'') % 2 != 0)
+                        throw new InvalidOperationException("Unclosed quotation mark after the character string.");
                     string name = Regex.Match(statement.Substring(first.Length).TrimStart(), @"^[^\s(;]+").Value;
+                    // sp_executesql runs the statement of its first argument: the procedure called is the one in it
+                    Match inner = Regex.Match(statement, @"^EXEC\s+sp_executesql\s+N'\s*EXEC\s+(?<name>[^\s(;']+)", RegexOptions.IgnoreCase);
+                    if (inner.Success)
+                        name = inner.Groups["name"].Value;
                     if (withResults)
                         result = Call(name);
                     else

@@ -60,6 +60,11 @@ namespace ImportCommServDB.Tests
             Assert.True(window.ImmediateExecution);
             Assert.True(window.Hidden);
             Assert.Equal("tasks.xml", window.FileName);
+
+            CommandLineOptions quoted = new CommandLineOptions("-console -r \"C:\\My Stage\" -log \"C:\\My Logs\\log.xml\" -i \"C:\\My Tasks\\tasks.xml\"");
+            Assert.Equal("C:\\My Stage", quoted.RestorePath);
+            Assert.Equal("C:\\My Logs\\log.xml", quoted.LogFile);
+            Assert.Equal("C:\\My Tasks\\tasks.xml", quoted.FileName);
         }
     }
 }

@@ -65,6 +65,20 @@ namespace ImportCommServDB.Tests
         }
 
         [Fact]
+        public void LogThatCannotBeSavedGivesANonZeroExitCode()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                string tasks = Path.Combine(env.Root, "tasks.xml");
+                new TaskList { ServerName = "COMMNET" }.Save(tasks);
+                string output;
+
+                Assert.Equal(1, TestEnvironment.RunProgram(string.Format("-console -log \"{0}\" \"{1}\"", Path.Combine(env.Root, "no", "log.html"), tasks), out output));
+                Assert.Contains("Error : ", output);
+            }
+        }
+
+        [Fact]
         public void TaskWithoutDumpIsNotStartedWhileTheOthersRun()
         {
             using (TestEnvironment env = new TestEnvironment())

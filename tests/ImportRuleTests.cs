@@ -33,21 +33,23 @@ namespace ImportCommServDB.Tests
         }
 
         [Theory]
-        [InlineData(12, "CommServ80.bak", "ch_CommCellUpdate70", "ch_SRMUpdate ")]
-        [InlineData(15, "CommServ90.bak", "ch_CommCellUpdate100", "ch_SRMUpdate100 ")]
-        public void AReleaseImportsThroughItsOwnClass(int release, string sample, string config_proc, string srm_proc)
+        [InlineData(12, "CommServ80.bak", "ch_CommCellUpdate70", "ch_SRMUpdate ", "ch_HistoryMMUpdate")]
+        [InlineData(15, "CommServ90.bak", "ch_CommCellUpdate100", "ch_SRMUpdate100 ", "ch_HistoryMMDrvUpdate")]
+        public void AReleaseImportsThroughItsOwnClass(int release, string sample, string config_proc, string srm_proc, string mm_proc)
         {
             using (TestEnvironment env = new TestEnvironment())
             {
                 env.Connect();
                 string dump = env.MakeDump("cs", TestEnvironment.Release(release), sample);
                 Task task = env.NewTask(dump, TestEnvironment.Sample("SRM.bak"));
+                task.CommServInterfaceName = "o'neil.example.com";
 
                 new Executor(task, null).DoImport();
 
                 Assert.Equal(Task.TaskStatus.done, task.Status);
                 Assert.Contains("EXEC " + config_proc + " ", env.Journal);
                 Assert.Contains("EXEC " + srm_proc, env.Journal);
+                Assert.Contains("EXEC " + mm_proc + " @xml_data", env.Journal);
             }
         }
 

@@ -141,6 +141,7 @@ namespace ImportCommServDB.Tests
                 });
 
                 Assert.Contains(Program.Log, e => e.Message == "Processing Task 'Branch office R8.0 with SRM'" && e.Status == "Canceled" && e.Bold);
+                Assert.Equal(Task.TaskStatus.waiting, Program.Tasks[0].Status);
                 Assert.DoesNotContain(Program.Log, e => e.Message == "Processing Task 'Branch office R9.0'");
                 Assert.Empty(Directory.GetFileSystemEntries(env.Stage));
                 Assert.DoesNotContain("rg_PerformCommCellRegistration", env.Journal);
