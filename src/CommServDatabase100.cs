@@ -14,7 +14,7 @@ namespace ImportCommServDB
 
         public override int ReleaseId
         {
-            get { return 15; }
+            get { return (int)GalaxyConstants.Releases.SIM_ID_GX_REL100; }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ImportCommServDB
 
         public override int ReleaseId
         {
-            get { return 12; }
+            get { return (int)GalaxyConstants.Releases.SIM_ID_GX_REL70; }
         }
     }
 }

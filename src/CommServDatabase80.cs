@@ -60,7 +60,7 @@ namespace ImportCommServDB
             {
                 // A constant that is never read from the connected database, so a database of
                 // another version wrapped in this class still reports this value.
-                return 13;
+                return (int)GalaxyConstants.Releases.SIM_ID_GX_REL80;
             }
         }
 

@@ -17,7 +17,7 @@ namespace ImportCommServDB
 
 		public override int ReleaseId
 		{
-			get { return 14; }
+			get { return (int)GalaxyConstants.Releases.SIM_ID_GX_REL90; }
 		}
 
 		public override string ReleaseBuild

@@ -147,8 +147,8 @@ namespace ImportCommServDB
                 MessageBox.Show(string.Format("Unable to create default staging directory.\n\nError : {0}\n\nPlease visit 'Default Task Values' dialog and set staging folder.", ex.Message),
                     "Staging folder",  MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
-            JobsPerPacket = 1000;
-            DrivesPerPacket = 1000;
+            JobsPerPacket = GalaxyConstants.MAX_JOB_PER_PACKET_COUNT;
+            DrivesPerPacket = GalaxyConstants.MAX_DRV_PER_PACKET_COUNT;
             PacketInterval = 14 * 24 * 60 * 60;  //two weeks in seconds
             OnErrorStop = true;
             OnErrorDeleteFiles = false;

@@ -90,8 +90,8 @@ namespace ImportCommServDB
             }
             ScriptLocation = path;
             PacketInterval = 86400 * 14;
-            JobsPerPacket = 1000;
-            DrivesPerPacket = 1000;
+            JobsPerPacket = GalaxyConstants.MAX_JOB_PER_PACKET_COUNT;
+            DrivesPerPacket = GalaxyConstants.MAX_DRV_PER_PACKET_COUNT;
             OnErrorStop = true;
             OnErrorDeleteFiles = true;
             OnErrorDropDB = true;
