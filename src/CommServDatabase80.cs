@@ -21,7 +21,7 @@ namespace ImportCommServDB
     {
         // SCRIPTS [begin] ---------------------------------------------------
 
-        readonly string[] scripts_1_ = new[] 
+        readonly string[] registration_scripts_ = new[] 
                                            {
                                                @"\80Files\FuncAll.sus",
                                                @"\80Files\ViewAll.sus",
@@ -35,7 +35,7 @@ namespace ImportCommServDB
         /// Left empty, so GetSchemaScripts returns a zero-length array rather than null for every
         /// script type except registration, and a caller that loops over it runs no scripts.
         /// </summary>
-        readonly string[] scripts_2_ = new string[]
+        readonly string[] other_scripts_ = new string[]
                                            {
                                            };
 
@@ -125,9 +125,9 @@ namespace ImportCommServDB
             // functions, views, procedure drops, procedures, tables. Every other enum value gets
             // the empty list.
             if (script_type == SourceDataBase.ScriptsType.registration)
-                return scripts_1_;
+                return registration_scripts_;
             else
-                return scripts_2_;
+                return other_scripts_;
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace ImportCommServDB
             // Cursor for the next batch, seeded from GetCommNetJobHistoryUpdateStartTime; it moves
             // only when a batch comes back short.
             int j_cur = GetCommNetJobHistoryUpdateStartTime();
-            int interframe = 0;
+            int batch_count = 0;
             // Current Unix time, read once, so every batch in this run shares the same upper
             // bound.
             int currentTime = Win32.GetUnixTime();
@@ -230,7 +230,7 @@ namespace ImportCommServDB
                 // succeed.
                 using (DataSet parameters = ExecuteWithResults(sql))
                 {
-                    interframe = Int32.Parse(parameters.Tables[0].Rows[0][0].ToString());
+                    batch_count = Int32.Parse(parameters.Tables[0].Rows[0][0].ToString());
                     j_end = (Int32)parameters.Tables[0].Rows[0][1];
                 }
 
@@ -265,7 +265,7 @@ namespace ImportCommServDB
                 // file_count. Example: with JobsPerPacket 500, counts of 500 then 120 give two
                 // files, and only the second moves j_cur. The loop ends once j_cur reaches
                 // j_curTimeMax.
-                if (interframe < task.JobsPerPacket)
+                if (batch_count < task.JobsPerPacket)
                     j_cur = j_end;
             }
             while (j_cur < j_curTimeMax);
@@ -284,12 +284,12 @@ namespace ImportCommServDB
             // Start of the media history range; m_begCur below is the cursor that moves.
             int m_cur = GetCommNetMMHistoryUpdateStartTime();
             int m_begCur = m_cur;
-            int interframe = 0;
+            int batch_count = 0;
             // Current Unix time, taken once. m_origTimeMax is the fixed end of the whole run,
             // while m_curTimeMax is the end of the current window.
-            int i = Win32.GetUnixTime();
-            int m_curTimeMax = i;
-            int m_origTimeMax = i;
+            int currentTime = Win32.GetUnixTime();
+            int m_curTimeMax = currentTime;
+            int m_origTimeMax = currentTime;
             // Runs at least once, like the job loop.
             do
             {
@@ -299,11 +299,11 @@ namespace ImportCommServDB
                 task.ProgressEventData(ProgressEventAction.status, ProcessLogEntry.EntrySeverity.info,
                                       string.Empty, string.Format("History MM information : {0} file{1}", (file_count + 1), (file_count == 0 ? "" : "s")), null);
                 // The window is recomputed only after a short batch, and also on the first pass
-                // when DrivesPerPacket is above 0, since interframe starts at 0. The window ends
+                // when DrivesPerPacket is above 0, since batch_count starts at 0. The window ends
                 // PacketInterval seconds after m_begCur when more than that remains, otherwise at
                 // m_origTimeMax. Example: start 1000, now 10000 and interval 3600 give a window
                 // ending at 4600.
-                if (interframe < task.DrivesPerPacket)
+                if (batch_count < task.DrivesPerPacket)
                     m_curTimeMax = m_origTimeMax - m_begCur > task.PacketInterval ? 
                         m_begCur + task.PacketInterval : m_origTimeMax;
                 // Get Parameters
@@ -313,7 +313,7 @@ namespace ImportCommServDB
                 // 1 holds the batch end time.
                 using (DataSet parameters = ExecuteWithResults(sql))
                 {
-                    interframe = Int32.Parse(parameters.Tables[0].Rows[0][0].ToString());
+                    batch_count = Int32.Parse(parameters.Tables[0].Rows[0][0].ToString());
                     m_end = (Int32)parameters.Tables[0].Rows[0][1];
                 }
 
@@ -338,7 +338,7 @@ namespace ImportCommServDB
 
                 // Same rule as the job loop: only a short batch moves the cursor to m_end, and the
                 // loop ends when the cursor reaches m_origTimeMax.
-                if (interframe < task.DrivesPerPacket)
+                if (batch_count < task.DrivesPerPacket)
                     m_begCur = m_end;
             }
             while (m_begCur < m_origTimeMax);

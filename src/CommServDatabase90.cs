@@ -7,8 +7,8 @@ namespace ImportCommServDB
 {
 	public class CommServDatabase90 : CommServDatabase
 	{
-		private readonly string[] scripts_1_ = {}; 
-		private readonly string[] scripts_2_ = {}; 
+		private readonly string[] create_scripts_ = {}; 
+		private readonly string[] other_scripts_ = {}; 
  
 		public CommServDatabase90(Microsoft.SqlServer.Management.Smo.Database db)
 			: base(db)
@@ -73,9 +73,9 @@ namespace ImportCommServDB
 			switch (script_type)
 			{
 				case ScriptsType.createscripts:
-					return scripts_1_;
+					return create_scripts_;
 				default:
-					return scripts_2_;
+					return other_scripts_;
 			}		
 		}
         public override collect_data_stored_proc[] GetCollectionProcs()
@@ -236,14 +236,14 @@ namespace ImportCommServDB
                     task.JobsPerPacket,
                     endTime);
 
-                DataSet spResults2 = ExecuteWithResults(updateCommand);
+                DataSet updateResults = ExecuteWithResults(updateCommand);
                 try
                 {
-                    stats = ResultFiles.xml_data_to_file(ref task, String.Format("{0}_{1}", "historyjobupdate", fileCount), spResults2);
+                    stats = ResultFiles.xml_data_to_file(ref task, String.Format("{0}_{1}", "historyjobupdate", fileCount), updateResults);
                 }
                 finally
                 {
-                    if (spResults2 != null) spResults2.Dispose();
+                    if (updateResults != null) updateResults.Dispose();
                 }
                
                 if (dt != null)
@@ -367,7 +367,7 @@ namespace ImportCommServDB
 				startTime = endTime;
 				endTime = (currentTime - endTime) > task.PacketInterval ? startTime + task.PacketInterval : currentTime;
 
-				string spCmd1 = string.Format("DELETE FROM CNHistoryMM_UpdateTemp WHERE RegId = {0} \nEXEC cn_GetLastHistoryMMParams {0}, {1}, {2}, {3}, {4}, {5}, 0, 0",
+				string paramsCommand = string.Format("DELETE FROM CNHistoryMM_UpdateTemp WHERE RegId = {0} \nEXEC cn_GetLastHistoryMMParams {0}, {1}, {2}, {3}, {4}, {5}, 0, 0",
 					task.CommServRegId,
 					0,
 					threadId,
@@ -375,18 +375,18 @@ namespace ImportCommServDB
 					endTime,
 					task.DrivesPerPacket);
 
-				DataSet spResults1 = ExecuteWithResults(spCmd1);
+				DataSet paramsResults = ExecuteWithResults(paramsCommand);
 				try
 				{
-                    int retResults = int.Parse(spResults1.Tables[0].Rows[0][0].ToString());
-					endTime = (int)spResults1.Tables[0].Rows[0][1];
+                    int retResults = int.Parse(paramsResults.Tables[0].Rows[0][0].ToString());
+					endTime = (int)paramsResults.Tables[0].Rows[0][1];
 				}
 				finally
 				{
-					if (spResults1 != null) spResults1.Dispose();
+					if (paramsResults != null) paramsResults.Dispose();
 				}
 
-                string spCmd = string.Format("EXEC cn_GetHistoryMMDrvUpdate {0}, {1}, '{2}', '{3}', {4}, {5}, 0, 0, {6}, {7}",
+                string updateCommand = string.Format("EXEC cn_GetHistoryMMDrvUpdate {0}, {1}, '{2}', '{3}', {4}, {5}, 0, 0, {6}, {7}",
 					task.CommServRegId,
 					task.ChildId,
 					task.CommServDisplayNameForSQL,
@@ -396,14 +396,14 @@ namespace ImportCommServDB
 					threadId,
 					task.DrivesPerPacket);
 
-				DataSet spResults2 = ExecuteWithResults(spCmd);
+				DataSet updateResults = ExecuteWithResults(updateCommand);
 				try 
 				{
-					stats = ResultFiles.xml_data_to_file(ref task, String.Format("{0}_{1}", "historymmdrvupdate", fileCount), spResults2);
+					stats = ResultFiles.xml_data_to_file(ref task, String.Format("{0}_{1}", "historymmdrvupdate", fileCount), updateResults);
 				} 
 				finally
 				{
-					if (spResults2 != null) spResults2.Dispose();
+					if (updateResults != null) updateResults.Dispose();
 				}
 
 				fileCount++;

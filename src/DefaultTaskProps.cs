@@ -134,10 +134,10 @@ namespace ImportCommServDB
             StagingPath = HomeFolder() + "stage";
             try
             {//ensure default staging folder can be created, show set defaults dialog otherwise
-                DirectoryInfo direcotry = new DirectoryInfo(StagingPath);
-                if ( !direcotry.Exists)
+                DirectoryInfo directory = new DirectoryInfo(StagingPath);
+                if ( !directory.Exists)
                 {
-                    direcotry.Create();
+                    directory.Create();
                     //but do not save the settings, only reset values
                 }
             }

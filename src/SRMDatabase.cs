@@ -8,8 +8,8 @@ namespace ImportCommServDB
   {
     private int    releaseId_ = 0;
 
-    private readonly string[] scripts_1_ = new string[] {};
-    private readonly string[] scripts_2_ = new string[] {};
+    private readonly string[] schema_scripts_ = new string[] {};
+    private readonly string[] stored_proc_scripts_ = new string[] {};
 
     public SRMDatabase(Database db) : base(db)
     {
@@ -64,10 +64,10 @@ namespace ImportCommServDB
       switch (script_type)
       {
         case ScriptsType.Schema:
-            return scripts_1_;
+            return schema_scripts_;
         case ScriptsType.StoredProc:
         default:
-            return scripts_2_;
+            return stored_proc_scripts_;
       }
     }
 
@@ -78,9 +78,9 @@ namespace ImportCommServDB
 
     protected void read_srm_info()
     {
-      using (DataSet t1 = ExecuteWithResults("SELECT MAX(id) FROM simAllGalaxyRel"))
+      using (DataSet ds = ExecuteWithResults("SELECT MAX(id) FROM simAllGalaxyRel"))
       {
-        this.releaseId_ = (int) t1.Tables[0].Rows[0][0];
+        this.releaseId_ = (int) ds.Tables[0].Rows[0][0];
       }
     }
 
