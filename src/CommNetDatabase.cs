@@ -244,7 +244,7 @@ namespace ImportCommServDB
                                         sql_escape(task.CommServInterfaceName),
                                         task.CommServDescriptionForSQL,
                                         Win32.GetUnixTime(),
-                                        (int)(task.SRMDBDump.Length > 0 ? 1 : 0),
+                                        task.SRMDBDump.Length > 0 ? 1 : 0,
                                         task.CommServClientNameForSQL
                                      );
             ExecuteNonQuery(cmd);
@@ -266,7 +266,7 @@ namespace ImportCommServDB
                                         sql_escape(task.CommServInterfaceName),
                                         task.CommServDescriptionForSQL,
                                         Win32.GetUnixTime(),
-                                        (int)(task.SRMDBDump.Length > 0 ? 1 : 0),
+                                        task.SRMDBDump.Length > 0 ? 1 : 0,
                                         task.CommServClientNameForSQL
                                      );
             ExecuteNonQuery(cmd);
@@ -286,7 +286,7 @@ namespace ImportCommServDB
                                         sql_escape(task.CommServInterfaceName),
                                         task.CommServDescriptionForSQL,
                                         Win32.GetUnixTime(),
-                                        (int)(task.SRMDBDump.Length > 0 ? 1 : 0),
+                                        task.SRMDBDump.Length > 0 ? 1 : 0,
                                         task.CommServClientNameForSQL
                                      );
             ExecuteNonQuery(cmd);
@@ -310,7 +310,7 @@ namespace ImportCommServDB
                                         sql_escape(task.CommServInterfaceName),
                                         task.CommServDescriptionForSQL,
                                         Win32.GetUnixTime(),
-                                        (int)(task.SRMDBDump.Length > 0 ? 1 : 0),
+                                        task.SRMDBDump.Length > 0 ? 1 : 0,
                                         task.CommServClientNameForSQL
                                      );
             ExecuteNonQuery(cmd);

@@ -187,8 +187,7 @@ namespace ImportCommServDB
                                         firstPart = true;
                                     }
                                     while (!args[i].TrimEnd(new char[] { ' ' }).EndsWith("\"") && i + 1 < args.Length);
-                                    string tempFilename = FileName.TrimStart(new char[] { '"' });
-                                    FileName = tempFilename.TrimEnd(new char[] { '"' });
+                                    FileName = FileName.TrimStart(new char[] { '"' }).TrimEnd(new char[] { '"' });
                                 }
                                 else
                                 {

@@ -73,7 +73,7 @@ namespace ImportCommServDB
                     while (( line = theReader.ReadLine()) != null)
                     {
                         string[] values = line.Split(';');
-                        ScriptLocation = values[0]; ;
+                        ScriptLocation = values[0];
                         StagingPath = values[1];
                         JobsPerPacket = int.Parse( values[2].Trim());
                         DrivesPerPacket = int.Parse(values[3].Trim());

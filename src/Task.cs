@@ -364,10 +364,8 @@ namespace ImportCommServDB
 
         #endregion
 
-        #region Non-applied members
         private string script_location_;
 
         private int child_id_;
-        #endregion
     }
 }

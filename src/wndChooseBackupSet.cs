@@ -12,7 +12,6 @@ namespace ImportCommServDB
             Device = device;
         }
 
-        #region Non-applied members
         /// <summary>
         /// Required designer variable.
         /// </summary>
@@ -188,8 +187,6 @@ namespace ImportCommServDB
 
 
         protected DBBackupDevice device_;
-
-        #endregion
 
         public DBBackupDevice Device
         {
